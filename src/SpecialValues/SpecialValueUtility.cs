@@ -1,0 +1,100 @@
+using System;
+using System.Collections.Generic;
+
+namespace Renlerio.CalcEngine.SpecialValues
+{
+    /// <summary>
+    /// Utility routines related to special valeus
+    /// </summary>
+    public static class SpecialValueUtility
+    {
+        private const char SpecialPrefix = '#';
+
+        /// <summary>
+        /// String lookup ignores case, so "#n/a" matches. The two tables must be kept as exact
+        /// inverses of each other.
+        /// </summary>
+        private static readonly Dictionary<string, SpecialValue> StringToSpecialValue = new Dictionary<string, SpecialValue>(StringComparer.OrdinalIgnoreCase)
+        {
+            {"#DIV/0!", SpecialValue.DivideByZeroError},
+            {"#ERROR!", SpecialValue.GeneralError},
+            {"#NULL!", SpecialValue.NullError},
+            {"#NUM!", SpecialValue.NumberError},
+            {"#REF!", SpecialValue.ReferenceError},
+            {"#VALUE!", SpecialValue.ValueError},
+            {"#DELETE!", SpecialValue.PendingDelete},
+            {"#RECALC!", SpecialValue.NeedsRecalculation},
+            {"#NAME?", SpecialValue.UndefinedName},
+            {"#N/A", SpecialValue.NotAvailableError}
+        };
+
+        private static readonly Dictionary<SpecialValue, string> SpecialValueToString = new Dictionary<SpecialValue, string>
+        {
+            { SpecialValue.DivideByZeroError, "#DIV/0!" },
+            { SpecialValue.GeneralError, "#ERROR!" },
+            { SpecialValue.NullError, "#NULL!" },
+            { SpecialValue.NumberError, "#NUM!"},
+            { SpecialValue.ReferenceError, "#REF!"},
+            { SpecialValue.ValueError, "#VALUE!"},
+            { SpecialValue.PendingDelete, "#DELETE!" },
+            { SpecialValue.NeedsRecalculation, "#RECALC!"},
+            { SpecialValue.UndefinedName, "#NAME?"},
+            { SpecialValue.NotAvailableError, "#N/A"}
+        };
+
+        /// <summary>
+        /// Determins if a value matches a given special value; false if not matching or not special
+        /// </summary>
+        /// <param name="value"></param>
+        /// <param name="compareValue"></param>
+        /// <returns></returns>
+        public static bool Is(object value, SpecialValue compareValue) => TryGetSpecial(value, out var specialValue) && specialValue == compareValue;
+
+        /// <summary>
+        /// Attempt to determine if an object represents a special value
+        /// </summary>
+        /// <param name="value"></param>
+        /// <returns>If tru, special value was found; otherwise false</returns>
+        public static bool IsSpecial(object value) => TryGetSpecial(value, out var specialValue);
+
+        /// <summary>
+        /// Attempt to get a special value from a raw object
+        /// </summary>
+        /// <param name="value"></param>
+        /// <param name="specialValue"></param>
+        /// <returns>If true, specialValue was found and set; otherwise false, specialValue has SpecialValue.None set</returns>
+        public static bool TryGetSpecial(object value, out SpecialValue specialValue)
+        {
+            // A SpecialValue passed directly is returned as it is, including SpecialValue.None,
+            // which still reports false.
+            if (value is SpecialValue directSpecialValue)
+            {
+                specialValue = directSpecialValue;
+            }
+            else if (value is string name && !string.IsNullOrEmpty(name) && name[0] == SpecialPrefix)
+            {
+                StringToSpecialValue.TryGetValue((string)value, out specialValue);
+            }
+            else
+            {
+                specialValue = SpecialValue.None;
+            }
+
+            // return default is none
+            return specialValue != SpecialValue.None;
+        }
+
+        /// <summary>
+        /// Get the string representing a spevial value; default null if not defined
+        /// </summary>
+        /// <param name="specialValue"></param>
+        /// <returns></returns>
+        public static string GetString(SpecialValue specialValue)
+        {
+            // Values missing from the table, such as None, return null.
+            SpecialValueToString.TryGetValue(specialValue, out var specialValueAsString);
+
+            return specialValueAsString;
+        }
+    }
+}
