@@ -75,7 +75,7 @@ namespace Renlerio.CalcEngine {
         }
         
         /// <summary>
-        ///   Looks up a localized string similar to A property could not be found in configuration &apos;{0}&apos; using selection reference &apos;{1}&apos; for property reference &apos;{2}&apos;. See selection reference and property reference in Inputs..
+        ///   Looks up a localized string similar to A property could not be found in configuration using selection reference &apos;{0}&apos;. See selection reference and property reference in Inputs..
         /// </summary>
         public static string PropertyNotFoundForPath {
             get {
@@ -129,7 +129,7 @@ namespace Renlerio.CalcEngine {
         }
         
         /// <summary>
-        ///   Looks up a localized string similar to A special value of &apos;{0}&apos; (&apos;{1}&apos;) was encountered....
+        ///   Looks up a localized string similar to A special value of &apos;{0}&apos; (&apos;{1}&apos;) was encountered..
         /// </summary>
         public static string SpecialValueEncountered {
             get {
