@@ -24,10 +24,11 @@ namespace Renlerio.CalcEngine.Context
         }
 
         /// <summary>
-        /// The reader's token is not consumed and existingValue is ignored.
+        /// The reader's token is skipped and existingValue is ignored.
         /// </summary>
         public override object ReadJson(JsonReader reader, Type objectType, object existingValue, JsonSerializer serializer)
         {
+            reader.Skip();
             return new DefaultExternalFunctionExecutor();
         }
     }

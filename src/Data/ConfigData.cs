@@ -660,7 +660,7 @@ namespace Renlerio.CalcEngine.Data
         {
             value = null;
             return TryGetValue("__RuleFormula__", out var category)
-                   && category.TryGetValue(0, out var selection)
+                   && category.TryGetValue(1, out var selection)
                    && selection.TryGetValue(formulaId, out value);
         }
 

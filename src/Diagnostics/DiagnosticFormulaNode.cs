@@ -40,9 +40,9 @@ namespace Renlerio.CalcEngine.Diagnostics
             // out; for example "+" prints as "(+)". A null Token throws here.
             var builder = new StringBuilder(Token.Length > 1 ? Token : $"({Token})");
             builder.Append(": ");
-            // Strings are IEnumerable too, so a string result prints as a list of its characters,
-            // for example "ab" as [a, b].
-            if (Result is IEnumerable enumerable)
+            // Strings are IEnumerable too, but a string result prints as its value; other
+            // enumerable results print as a bracketed list.
+            if (Result is IEnumerable enumerable && !(Result is string))
             {
                 builder.Append('[');
                 var isFirst = true;
