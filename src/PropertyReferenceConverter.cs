@@ -44,7 +44,10 @@ namespace Renlerio.CalcEngine
         /// <returns></returns>
         public override object ReadJson(JsonReader reader, Type objectType, object existingValue, JsonSerializer serializer)
         {
-            // The token must be a JSON object; a plain string reference is not accepted here.
+            // A null token reads as a null reference. Otherwise the token must be a JSON object; a
+            // plain string reference is not accepted here.
+            if (reader.TokenType == JsonToken.Null)
+                return null;
             var jObject = JObject.Load(reader);
             // Missing keys become null and a missing aggregate flag becomes false. An object with
             // no keys therefore gives an invalid reference instead of throwing.

@@ -406,7 +406,7 @@ namespace Renlerio.CalcEngine
         {
             var adjustedSelectionKey = selectionKey;
 
-            if (!HasSelection(selectionKey) && !string.IsNullOrWhiteSpace(propertyKey))
+            if (selectionKey == SelectionlessSelectionKey && !string.IsNullOrWhiteSpace(propertyKey))
             {
                 // This always gives selection 1, the first real selection key.
                 adjustedSelectionKey = SelectionlessSelectionKey + 1;

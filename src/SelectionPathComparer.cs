@@ -13,7 +13,7 @@ namespace Renlerio.CalcEngine
         {
             var xIsNull = x == null;
             var yIsNull = y == null;
-            var compare = xIsNull.CompareTo(yIsNull);
+            var compare = yIsNull.CompareTo(xIsNull);
 
             if (xIsNull || yIsNull)
             {

@@ -43,14 +43,14 @@ namespace Renlerio.CalcEngine.Data
         /// <summary>
         /// Indicates whether on not this category is read only.
         /// </summary>
-        public bool IsReadOnly => true;
+        public bool IsReadOnly => false;
 
         /// <summary>
         /// Returns the last key (i.e., selection ID) in this collection.
         /// This is a special provision as this is the index of a
         /// select last choice / last occurrence selections
         /// </summary>
-        internal int LastKey => Count;
+        internal int LastKey => _dictionary.Keys.LastOrDefault();
 
         public SelectionData this[int key]
         {
@@ -115,8 +115,8 @@ namespace Renlerio.CalcEngine.Data
             // remember the last key before removal as we have to
             // shift the values if we actually remove an item
             var lastKeyBeforeRemoval = LastKey;
-            // The value of LastKey is saved before the removal, because Count drops once the item
-            // is gone.
+            // The value of LastKey is saved before the removal, because removing the last key
+            // changes it.
             var hasValueBeenRemoved = _dictionary.Remove(key);
 
             if (hasValueBeenRemoved)
@@ -213,8 +213,11 @@ namespace Renlerio.CalcEngine.Data
             for (var idx = key; idx < lastKeyBeforeRemoval; idx++)
             {
                 // Each value moves down one key in ascending order, so no value is overwritten
-                // before it has been copied.
-                _dictionary[idx] = _dictionary[idx + 1];
+                // before it has been copied; a gap in the keys moves down with them.
+                if (_dictionary.TryGetValue(idx + 1, out var next))
+                    _dictionary[idx] = next;
+                else
+                    _dictionary.Remove(idx);
             }
 
             // then, remove it as it's now covered by the value in key + 1

@@ -692,11 +692,19 @@ namespace Renlerio.CalcEngine.Data
         {
             // A convertible current value is converted to T before comparing, so equal numbers of
             // different types count as unchanged. For example, a stored int 1 against a new double
-            // 1.0 gives false. A non-convertible value is cast to T directly.
-            return currentValue == null ? newValue != null
-                : (currentValue is IConvertible ?
-                    !EqualityComparer<T>.Default.Equals((T)Convert.ChangeType(currentValue, typeof(T)), newValue) :
-                    !EqualityComparer<T>.Default.Equals((T)currentValue, newValue));
+            // 1.0 gives false. A non-convertible value is cast to T directly. A value that can't be
+            // converted or cast to T, such as a marker string read as a number, is different.
+            try
+            {
+                return currentValue == null ? newValue != null
+                    : (currentValue is IConvertible ?
+                        !EqualityComparer<T>.Default.Equals((T)Convert.ChangeType(currentValue, typeof(T)), newValue) :
+                        !EqualityComparer<T>.Default.Equals((T)currentValue, newValue));
+            }
+            catch (Exception e) when (e is FormatException || e is InvalidCastException || e is OverflowException)
+            {
+                return true;
+            }
         }
 
         private bool DeleteSelectionActualWithCascade(SelectionPath selectionPath)

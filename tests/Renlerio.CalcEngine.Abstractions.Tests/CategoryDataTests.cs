@@ -30,6 +30,12 @@ namespace Renlerio.CalcEngine.Abstractions.Tests
 
             Assert.Equal(new[] { 1, 2, 3 }, category.Keys);
             Assert.Equal(new[] { selections[0], selections[2], selections[3] }, category.Values);
+
+            var gapSelection = new SelectionData();
+            category.Add(7, gapSelection);
+            Assert.True(category.Remove(1));
+            Assert.Equal(new[] { 1, 2, 6 }, category.Keys);
+            Assert.Equal(new[] { selections[2], selections[3], gapSelection }, category.Values);
         }
 
         [Theory]

@@ -193,6 +193,9 @@ namespace Renlerio.CalcEngine.Abstractions.Tests
             Assert.False(data.PropertyIsRecalc(P("Doors/2/Width")));
             Assert.Throws<RecalcNeededException>(() => data.GetProperty<double>(P("Doors/1/Width")));
             Assert.Equal("Doors/1/Height", Assert.Single(changed).ToString());
+
+            Assert.True(data.SetProperty(P("Doors/1/Width"), 85.0));
+            Assert.Equal(85.0, data.GetProperty<double>(P("Doors/1/Width")));
         }
 
         [Fact]

@@ -45,6 +45,7 @@ namespace Renlerio.CalcEngine.Abstractions.Tests
             Assert.Equal("[.Width]", read.ToString());
             Assert.True(read.IsRelative);
             Assert.True(read.IsInAggregateContext);
+            Assert.Null(JsonConvert.DeserializeObject<PropertyBinding>(JsonConvert.SerializeObject(new PropertyBinding())).PropRef);
         }
 
         [Fact]
