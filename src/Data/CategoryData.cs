@@ -82,9 +82,9 @@ namespace Renlerio.CalcEngine.Data
         /// </summary>
         public int Add(SelectionData selection)
         {
-            // LastOrDefault gives 0 when the category is empty, so the first selection gets ID 1;
+            // LastKey gives 0 when the category is empty, so the first selection gets ID 1;
             // with keys 1, 2 and 5 the next ID is 6. This walks every key to reach the last one.
-            var id = _dictionary.Keys.LastOrDefault() + 1;
+            var id = LastKey + 1;
             this[id] = selection;
             return id;
         }
