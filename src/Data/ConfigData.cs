@@ -456,13 +456,13 @@ namespace Renlerio.CalcEngine.Data
                 if (!SpecialValueUtility.Is(value, SpecialValue.NeedsRecalculation))
                 {
                     wasChanged = true;
-                    selection[selectionPath.PropertyKey] = $"#RECALC!";
+                    selection[selectionPath.PropertyKey] = SpecialValueStrings.NeedsRecalculation;
                 }
             }
             else
             {
                 wasChanged = true;
-                SetProperty(selectionPath, $"#RECALC!");
+                SetProperty(selectionPath, SpecialValueStrings.NeedsRecalculation);
             }
 
             return wasChanged;
@@ -620,11 +620,11 @@ namespace Renlerio.CalcEngine.Data
 
         public void InitRuleFormula(string formulaId)
         {
-            if (!TryGetValue("__RuleFormula__", out var category))
+            if (!TryGetValue(SelectionPath.RuleFormulaCategoryKey, out var category))
             {
                 // Rule formulas are created under selection key 1 of this reserved category.
                 category = new CategoryData {[1] = new SelectionData()};
-                Add("__RuleFormula__", category);
+                Add(SelectionPath.RuleFormulaCategoryKey, category);
             }
             // Existing formulas are overwritten with null rather than rejected, and no event is
             // raised.
@@ -633,10 +633,10 @@ namespace Renlerio.CalcEngine.Data
 
         public void InitRuleFlagFormula(string optionId)
         {
-            if (!TryGetValue("__RuleFormula__", out var category))
+            if (!TryGetValue(SelectionPath.RuleFormulaCategoryKey, out var category))
             {
                 category = new CategoryData {[1] = new SelectionData()};
-                Add("__RuleFormula__", category);
+                Add(SelectionPath.RuleFormulaCategoryKey, category);
             }
             category[1]["_RF_" + optionId] = null;
         }
@@ -659,7 +659,7 @@ namespace Renlerio.CalcEngine.Data
         public bool TryGetRuleFormulaValue(string formulaId, out object value)
         {
             value = null;
-            return TryGetValue("__RuleFormula__", out var category)
+            return TryGetValue(SelectionPath.RuleFormulaCategoryKey, out var category)
                    && category.TryGetValue(1, out var selection)
                    && selection.TryGetValue(formulaId, out value);
         }
@@ -778,7 +778,7 @@ namespace Renlerio.CalcEngine.Data
                 if (!SpecialValueUtility.Is(value, SpecialValue.PendingDelete))
                 {
                     wasChanged = true;
-                    selection[selectionPath.PropertyKey] = $"#DELETE!";
+                    selection[selectionPath.PropertyKey] = SpecialValueStrings.PendingDelete;
                 }
             }
             else
@@ -786,7 +786,7 @@ namespace Renlerio.CalcEngine.Data
                 wasChanged = true;
                 // A property missing here still gets a marker, so the deletion can be merged into
                 // copies that do hold it. This creates its parents and raises DataChanged.
-                SetProperty(selectionPath, $"#DELETE!");
+                SetProperty(selectionPath, SpecialValueStrings.PendingDelete);
             }
 
             return wasChanged;
