@@ -16,30 +16,30 @@ namespace Renlerio.CalcEngine.SpecialValues
         /// </summary>
         private static readonly Dictionary<string, SpecialValue> StringToSpecialValue = new Dictionary<string, SpecialValue>(StringComparer.OrdinalIgnoreCase)
         {
-            {"#DIV/0!", SpecialValue.DivideByZeroError},
-            {"#ERROR!", SpecialValue.GeneralError},
-            {"#NULL!", SpecialValue.NullError},
-            {"#NUM!", SpecialValue.NumberError},
-            {"#REF!", SpecialValue.ReferenceError},
-            {"#VALUE!", SpecialValue.ValueError},
-            {"#DELETE!", SpecialValue.PendingDelete},
-            {"#RECALC!", SpecialValue.NeedsRecalculation},
-            {"#NAME?", SpecialValue.UndefinedName},
-            {"#N/A", SpecialValue.NotAvailableError}
+            {SpecialValueStrings.DivideByZeroError, SpecialValue.DivideByZeroError},
+            {SpecialValueStrings.GeneralError, SpecialValue.GeneralError},
+            {SpecialValueStrings.NullError, SpecialValue.NullError},
+            {SpecialValueStrings.NumberError, SpecialValue.NumberError},
+            {SpecialValueStrings.ReferenceError, SpecialValue.ReferenceError},
+            {SpecialValueStrings.ValueError, SpecialValue.ValueError},
+            {SpecialValueStrings.PendingDelete, SpecialValue.PendingDelete},
+            {SpecialValueStrings.NeedsRecalculation, SpecialValue.NeedsRecalculation},
+            {SpecialValueStrings.UndefinedName, SpecialValue.UndefinedName},
+            {SpecialValueStrings.NotAvailableError, SpecialValue.NotAvailableError}
         };
 
         private static readonly Dictionary<SpecialValue, string> SpecialValueToString = new Dictionary<SpecialValue, string>
         {
-            { SpecialValue.DivideByZeroError, "#DIV/0!" },
-            { SpecialValue.GeneralError, "#ERROR!" },
-            { SpecialValue.NullError, "#NULL!" },
-            { SpecialValue.NumberError, "#NUM!"},
-            { SpecialValue.ReferenceError, "#REF!"},
-            { SpecialValue.ValueError, "#VALUE!"},
-            { SpecialValue.PendingDelete, "#DELETE!" },
-            { SpecialValue.NeedsRecalculation, "#RECALC!"},
-            { SpecialValue.UndefinedName, "#NAME?"},
-            { SpecialValue.NotAvailableError, "#N/A"}
+            { SpecialValue.DivideByZeroError, SpecialValueStrings.DivideByZeroError },
+            { SpecialValue.GeneralError, SpecialValueStrings.GeneralError },
+            { SpecialValue.NullError, SpecialValueStrings.NullError },
+            { SpecialValue.NumberError, SpecialValueStrings.NumberError},
+            { SpecialValue.ReferenceError, SpecialValueStrings.ReferenceError},
+            { SpecialValue.ValueError, SpecialValueStrings.ValueError},
+            { SpecialValue.PendingDelete, SpecialValueStrings.PendingDelete },
+            { SpecialValue.NeedsRecalculation, SpecialValueStrings.NeedsRecalculation},
+            { SpecialValue.UndefinedName, SpecialValueStrings.UndefinedName},
+            { SpecialValue.NotAvailableError, SpecialValueStrings.NotAvailableError}
         };
 
         /// <summary>
@@ -73,7 +73,7 @@ namespace Renlerio.CalcEngine.SpecialValues
             }
             else if (value is string name && !string.IsNullOrEmpty(name) && name[0] == SpecialPrefix)
             {
-                StringToSpecialValue.TryGetValue((string)value, out specialValue);
+                StringToSpecialValue.TryGetValue(name, out specialValue);
             }
             else
             {
