@@ -244,9 +244,8 @@ namespace Renlerio.CalcEngine.Data
 
             // Stored booleans can be read as double. For example, true reads as 1.0 and false as
             // 0.0; for any other T the bool is cast as it stands.
-            if(value is Boolean)
+            if(value is bool b)
             {
-                bool b = (bool)value;
                 if( typeof(T) == typeof(double))
                 {
                     value = b ? 1.0 : 0.0;
@@ -501,9 +500,9 @@ namespace Renlerio.CalcEngine.Data
                                 // never empties a selection.
                                 if (selectionIsEmpty)
                                 {
-                                    var selection_ = selectionPath.GetParent();
-                                    deletedSelections.Add(selection_);
-                                    Spew.WriteLine(() => $"** [{(_trackChanges ? "tracked" : "live"),-7}] (Pending) Deleting selection (adding to list): {selection_}");
+                                    var deletedSelection = selectionPath.GetParent();
+                                    deletedSelections.Add(deletedSelection);
+                                    Spew.WriteLine(() => $"** [{(_trackChanges ? "tracked" : "live"),-7}] (Pending) Deleting selection (adding to list): {deletedSelection}");
                                 }
                             }
                         }
@@ -710,10 +709,9 @@ namespace Renlerio.CalcEngine.Data
         private bool DeleteSelectionActualWithCascade(SelectionPath selectionPath)
         {
             var deleted = false;
-            var category = (CategoryData)null;
             var categoryKey = selectionPath.CategoryKey;
             // A missing category returns false and changes nothing.
-            if (TryGetValue(selectionPath.CategoryKey, out category))
+            if (TryGetValue(selectionPath.CategoryKey, out var category))
             {
                 deleted = category.Remove(selectionPath.SelectionKey);
                 Spew.WriteLine(() => $"** [{(_trackChanges ? "tracked" : "live"),-7}] Deleted selection: {categoryKey}/{selectionPath.SelectionKey}  ({category.Count} remain)");
@@ -721,7 +719,6 @@ namespace Renlerio.CalcEngine.Data
                 // them.
                 if (!category.Any())
                 {
-                    category = null;
                     Remove(categoryKey);
                     Spew.WriteLine(() => $"** [{(_trackChanges ? "tracked" : "live"),-7}] Deleted category {categoryKey}  ({Count} remain)");
                 }
@@ -731,10 +728,9 @@ namespace Renlerio.CalcEngine.Data
 
         private bool DeletePropertyActualWithCascade(SelectionPath selectionPath)
         {
-            var selection = (SelectionData)null;
             var wasDeleted = false;
             if (TryGetValue(selectionPath.CategoryKey, out var category)
-                && category.TryGetValue(selectionPath.SelectionKey, out selection))
+                && category.TryGetValue(selectionPath.SelectionKey, out var selection))
             {
                 wasDeleted = selection.Remove(selectionPath.PropertyKey);
                 Spew.WriteLine(() => $"** [{(_trackChanges ? "tracked" : "live"),-7}] Deleted property {selectionPath}? {wasDeleted}  ({selection.Count} remain)");
@@ -742,7 +738,6 @@ namespace Renlerio.CalcEngine.Data
                 // the category.
                 if (!selection.Any())
                 {
-                    selection = null;
                     DeleteSelectionActualWithCascade(selectionPath.GetParent());
                 }
             }
@@ -753,10 +748,9 @@ namespace Renlerio.CalcEngine.Data
         {
             selectionEmptied = false;
 
-            var selection = (SelectionData) null;
             var wasDeleted = false;
             if (TryGetValue(selectionPath.CategoryKey, out var category) 
-                && category.TryGetValue(selectionPath.SelectionKey, out selection))
+                && category.TryGetValue(selectionPath.SelectionKey, out var selection))
             {
                 wasDeleted = selection.Remove(selectionPath.PropertyKey);
                 Spew.WriteLine(() => $"** [{(_trackChanges ? "tracked" : "live"),-7}] Deleted property {selectionPath}? {wasDeleted}  ({selection.Count} remain)");
