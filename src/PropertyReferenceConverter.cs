@@ -51,12 +51,11 @@ namespace Renlerio.CalcEngine
             var jObject = JObject.Load(reader);
             // Missing keys become null and a missing aggregate flag becomes false. An object with
             // no keys therefore gives an invalid reference instead of throwing.
-            var target = new PropertyReference(
+            return new PropertyReference(
                 categoryKey: jObject["CategoryKey"]?.Value<string>(),
                 propertyKey: jObject["PropertyKey"]?.Value<string>(),
                 isInAggregateContext: jObject["IsInAggregateContext"]?.Value<bool>() ?? false
             );
-            return target;
         }
     }
 }

@@ -55,7 +55,7 @@ namespace Renlerio.CalcEngine.SpecialValues
         /// </summary>
         /// <param name="value"></param>
         /// <returns>If tru, special value was found; otherwise false</returns>
-        public static bool IsSpecial(object value) => TryGetSpecial(value, out var specialValue);
+        public static bool IsSpecial(object value) => TryGetSpecial(value, out _);
 
         /// <summary>
         /// Attempt to get a special value from a raw object
